@@ -17,8 +17,7 @@ using SKYPE4COMLib;
 
 using Melsarex.Common;
 
-using Teamshare = Melsarex.Common.TeamShare;
-using Melsarex.Teamshare.Ecd;
+using Melsarex.TeamShare;
 using NETWORK_WARPTYPE = Melsarex.Common.EkitEnumerations.NETWORK_WARPTYPE;
 
 namespace Melsarex
@@ -120,6 +119,47 @@ namespace Melsarex
         public event SkypeEventHandler OnUserPongReceived;
 
         #endregion public events
+
+        #region constructor
+
+        private ElriLin(string appname)
+        {
+            m_appName = appname;
+
+            m_messageque = new Queue<Packet>();
+            m_streamPacketQueue = new Queue<StreamPacket>();
+            m_contacts = new Dictionary<string, SkypeUser>();
+            _syncObj = new object();
+            _syncObj2 = new object();
+
+            /* "<opcode>:<payload>", "<partner handle>:<stream number>", "<label>:<value>" */
+            m_regOpcode = new Regex(@"^(\d+):");
+            m_regFindHandle = new Regex(@"^([^:]+):");
+            m_regText = new Regex(@"^([^:]*):(.*)$", RegexOptions.Singleline);
+
+            m_skype = new Skype();
+            m_skype.AttachmentStatus += OnAttachmentStatus;
+            m_skype.ApplicationConnecting += OnApplicationConnecting;
+            m_skype.ApplicationReceiving += OnApplicationReceiving;
+            m_skype.ApplicationStreams += OnApplicationStreams;
+            m_skype.CallStatus += OnCallStatus;
+            m_skype.OnlineStatus += ElriLin_OnlineStatus;
+            m_skype.PluginMenuItemClicked += ElriLin_PluginMenuItemClicked;
+
+            m_contactsTimer = new System.Timers.Timer(5000);
+            m_contactsTimer.Elapsed += m_contactsTimer_Elapsed;
+
+            backgroundWorker1 = new BackgroundWorker();
+            backgroundWorker1.WorkerSupportsCancellation = true;
+            backgroundWorker1.DoWork += backgroundWorker1_DoWork;
+
+            m_queueProcessThread = new Thread(ProcessQueue) { IsBackground = true, Name = "ProcessQueue" };
+            m_queueProcessThread.Start();
+            m_streamPacketThread = new Thread(ProcessStreamPacketQueue) { IsBackground = true, Name = "ProcessStreamPacketQueue" };
+            m_streamPacketThread.Start();
+        }
+
+        #endregion constructor
 
         #region properties
 
@@ -1355,23 +1395,23 @@ namespace Melsarex
 
             switch (m_warpType)
             {
-                case NETWORK_WARPTYPE.DIRECTION_BOTTOM:
+                case NETWORK_WARPTYPE.YMIN:
                     Screen currentScreen = Screen.FromPoint(new Point(user.X, user.Y));
                     if (user.Y >= currentScreen.Bounds.Bottom)
                         return true;
                     break;
 
-                case NETWORK_WARPTYPE.DIRECTION_TOP:
+                case NETWORK_WARPTYPE.YMAX:
                     if (user.Y <= ScreenDimension.Y)
                         return true;
                     break;
 
-                case NETWORK_WARPTYPE.DIRECTION_RIGHT:
+                case NETWORK_WARPTYPE.XMIN:
                     if (user.X >= ScreenDimension.Right)
                         return true;
                     break;
 
-                case NETWORK_WARPTYPE.DIRECTION_LEFT:
+                case NETWORK_WARPTYPE.XMAX:
                     if (user.X <= ScreenDimension.X)
                         return true;
                     break;
@@ -1402,7 +1442,7 @@ namespace Melsarex
             int entryY = 0;
             switch (m_warpType)
             {
-                case NETWORK_WARPTYPE.DIRECTION_BOTTOM:
+                case NETWORK_WARPTYPE.YMIN:
                     entryX = ScreenDimension.X + (ScreenDimension.Width * relative_value) / 100;
                     entryY = ScreenDimension.Bottom - 1;
                     break;
@@ -1605,7 +1645,7 @@ namespace Melsarex
                     int warpvalue = 0;
                     switch (m_warpType)
                     {
-                        case NETWORK_WARPTYPE.DIRECTION_BOTTOM:
+                        case NETWORK_WARPTYPE.YMIN:
                             warpvalue = ((user.X - m_screenDimensions.X) * 100) / m_screenDimensions.Width;
 
                             break;

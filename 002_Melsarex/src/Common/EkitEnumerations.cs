@@ -6,8 +6,6 @@ using Melsarex;
 using Melsarex.Properties;
 using Melsarex.UserControls;
 
-using Melsarex.PublicEvents;
-using Melsarex.Platform;
 
 #endregion Using
 

@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using Melsarex.PublicEvents;
 
 namespace Melsarex.Common
 {
