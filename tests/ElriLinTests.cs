@@ -1,0 +1,127 @@
+using System.Drawing;
+using System.Linq;
+using System.Threading;
+using Melsarex;
+using Xunit;
+
+namespace Melsarex.Tests
+{
+    public class ElriLinTests
+    {
+        private static ElriLin ElriLin
+        {
+            get { return SkypeWorld.ElriLin; }
+        }
+
+        [Fact]
+        public void AttachingListsOnlineContactsOnly()
+        {
+            using (var alice = SkypeWorld.AddContact())
+            {
+                Assert.Equal(TSAttachmentStatus.TSAttachSuccess, SkypeWorld.Attached.AttachmentStatus);
+                var handles = ElriLin.GetAvailableContacts().Select(u => u.Partnerhandle).ToList();
+                Assert.Contains(alice.Handle, handles);
+                Assert.DoesNotContain("offlinebob", handles);
+                Assert.DoesNotContain("echo123", handles);
+            }
+        }
+
+        [Fact]
+        public void PacketsTravelBothWays()
+        {
+            using (var alice = SkypeWorld.AddContact().Connect())
+            {
+                ElriLin.SendText(alice.User, "topic", "a:b");
+                Assert.Equal("topic:a:b", alice.Expect(DataType.TEXT));
+
+                SkypeEventArgs moved = null, down = null, up = null, text = null, list = null;
+                var done = new AutoResetEvent(false);
+                MouseEventHandler onMove = (s, e) => { moved = e; done.Set(); };
+                KeyBoardEventHandler onDown = (s, e) => { down = e; done.Set(); };
+                KeyBoardEventHandler onUp = (s, e) => { up = e; done.Set(); };
+                SkypeEventHandler onText = (s, e) => { text = e; done.Set(); };
+                SkypeEventHandler onList = (s, e) => { list = e; done.Set(); };
+                ElriLin.OnMouseMovedRelative += onMove;
+                ElriLin.OnKeyDown += onDown;
+                ElriLin.OnKeyUp += onUp;
+                ElriLin.OnTextReceived += onText;
+                ElriLin.OnUserListReceived += onList;
+                try
+                {
+                    alice.Send(DataType.MOUSE_MOVE_REL, "7");
+                    alice.Send(DataType.KEYBOARD, "65:30");
+                    alice.Send(DataType.MOUSE_MOVE_REL, "5,-3");
+                    Assert.True(done.WaitOne(5000));
+                    Assert.Equal(5, moved.SkypeUser.DX);
+                    Assert.Equal(-3, moved.SkypeUser.DY);
+                    Assert.Null(down);
+
+                    alice.Send(DataType.KEYBOARD, "65:30:1");
+                    Assert.True(done.WaitOne(5000));
+                    Assert.Equal(65, down.VKEY);
+                    Assert.Null(up);
+                    alice.Send(DataType.KEYBOARD, "65:30:0");
+                    Assert.True(done.WaitOne(5000));
+                    Assert.Equal(30, up.Scan);
+
+                    alice.Send(DataType.TEXT, "topic:x:y");
+                    Assert.True(done.WaitOne(5000));
+                    Assert.Equal("topic", text.InfoText.Label);
+                    Assert.Equal("x:y", text.InfoText.Text);
+
+                    alice.Send(DataType.USER_LIST, "offlinebob;InSession,");
+                    Assert.True(done.WaitOne(5000));
+                    Assert.Equal(new[] { alice.Handle, "offlinebob" }, list.UserList.Select(u => u.Partnerhandle));
+                    Assert.Equal(SkypeUserStatus.InSession, list.UserList[1]["OnlineStatus"]);
+                }
+                finally
+                {
+                    ElriLin.OnMouseMovedRelative -= onMove;
+                    ElriLin.OnKeyDown -= onDown;
+                    ElriLin.OnKeyUp -= onUp;
+                    ElriLin.OnTextReceived -= onText;
+                    ElriLin.OnUserListReceived -= onList;
+                }
+            }
+        }
+
+        [Fact]
+        public void UserLeavingPastTheBottomEdgeIsSentBack()
+        {
+            using (var alice = SkypeWorld.AddContact().Connect())
+            {
+                ElriLin.ScreenDimensions = new Rectangle(0, 0, 1280, 1024);
+                var entered = new ManualResetEvent(false);
+                SkypeEventHandler onEnter = (s, e) => entered.Set();
+                ElriLin.OnUserEnter += onEnter;
+                alice.Send(DataType.USER_ENTER, "1:25");
+                Assert.True(entered.WaitOne(5000));
+                ElriLin.OnUserEnter -= onEnter;
+
+                var user = alice.User;
+                Assert.Equal(new Point(320, 1023), new Point(user.X, user.Y));
+                Assert.False(ElriLin.EvaluateUserLeave(user));
+                user.Y = 1024;
+                Assert.True(ElriLin.EvaluateUserLeave(user));
+                Assert.Equal("25", alice.Expect(DataType.USER_LEAVEFROMSERVER));
+            }
+        }
+
+        [Fact]
+        public void ConnectingToAContactWithoutTheApplicationFails()
+        {
+            using (var carol = SkypeWorld.AddContact(withApplication: false))
+            {
+                SkypeEventArgs result = null;
+                var done = new ManualResetEvent(false);
+                SkypeEventHandler h = (s, e) => { result = e; done.Set(); };
+                ElriLin.OnApplicationConnect += h;
+                ElriLin.ConnectUser(carol.Handle);
+                Assert.True(done.WaitOne(5000));
+                ElriLin.OnApplicationConnect -= h;
+                Assert.Equal(carol.Handle, result.SkypeUser.Partnerhandle);
+                Assert.False(result.Result);
+            }
+        }
+    }
+}
