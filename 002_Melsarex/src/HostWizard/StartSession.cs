@@ -5,8 +5,6 @@ using System.IO;
 
 using Melsarex.UserControls;
 using TeamShareSkype;
-using Melsarex.Xml;
-using Melsarex.FileManager;
 using Melsarex.Properties;
 
 namespace Melsarex.HostWizard
