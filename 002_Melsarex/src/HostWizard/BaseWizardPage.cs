@@ -116,8 +116,6 @@ namespace Melsarex.HostWizard
             // 
             // BaseWizardPage
             // 
-            this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
-            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.BackColor = System.Drawing.Color.White;
             this.ClientSize = new System.Drawing.Size(584, 351);
             this.Controls.Add(this.pbOrnament);
