@@ -354,9 +354,13 @@ namespace TeamShareSkype
             Raise(OnUserStreamAdded, u);
         }
 
+        /// <summary>
+        /// ElriLin reports, with the contact that failed, every contact still marked connecting;
+        /// those that have a stream did not fail.
+        /// </summary>
         private void m_elriLin_OnApplicationConnect(object sender, SkypeEventArgs e)
         {
-            if (!e.Result)
+            if (!e.Result && IsParticipant(e.SkypeUser) && e.SkypeUser.Stream == null)
                 Raise(OnUserConnectFailed, e.SkypeUser);
         }
 
