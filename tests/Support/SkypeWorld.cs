@@ -24,11 +24,13 @@ namespace Melsarex.Tests
             File.WriteAllText(HostProfile, "host;Host User\necho123;Echo Test;Online\nofflinebob;Bob;Offline\n");
             Environment.SetEnvironmentVariable(Skype.ProfileVariable, HostProfile);
             var created = new ManualResetEvent(false);
+            SkypeEventArgs attached = null;
             var elrilin = ElriLin.CreateInstance(AppName);
-            elrilin.OnSkypeAttached += (s, e) => Attached = e;
+            elrilin.OnSkypeAttached += (s, e) => attached = e;
             elrilin.OnApplicationCreated += (s, e) => created.Set();
             elrilin.Init();
             created.WaitOne(5000);
+            Attached = attached;
         }
 
         public static ElriLin ElriLin
