@@ -1,4 +1,5 @@
 using System;
+using System.Windows.Forms;
 
 namespace Melsarex
 {
@@ -10,6 +11,14 @@ namespace Melsarex
         [STAThread]
         static void Main()
         {
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+
+            BaseParticitooForm.m_particitooProperties = ParticitooProperties.Load();
+            ElriLin.CreateInstance(ServerForm.ApplicationName);
+
+            ParticitooManager manager = new ParticitooManager();
+            manager.Start();
         }
     }
 }

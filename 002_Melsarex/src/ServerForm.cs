@@ -597,6 +597,8 @@ namespace Melsarex
             lvSkypeContacts.ContextMenuStrip = null;
             ElriLin instance = ElriLin.Instance;
             instance.OnStreamDisconnected += Instance_OnStreamDisconnected;
+            ElriLinError error = instance.Init();
+            if (error != ElriLinError.NO_ERROR) ShowError(error);
 
             CreateWizard();
 
@@ -633,19 +635,13 @@ namespace Melsarex
 
             switch (error)
             {
-                case ElriLinError.NotElriLinConnectable:
+                case ElriLinError.ATTACH_TIMEOUT:
                     txtmessage = "The Skype permission request was not attended in time.\nPlease click 'Allow' and please restart '" + ApplicationName + "'.";
                     break;
-                case ElriLinError.NotElriLinConnectError:
+                case ElriLinError.ATTACH_REFUSED:
                     txtmessage = "'" + ApplicationName + "' application was not given permission to use Skype.\nPlease verify it and run it again.";
                     break;
-                case ElriLinError.SkypeNotInstalled:
-                    break;
-                case ElriLinError.SkypeNotRunning:
-                    break;
-                case ElriLinError.SkypeMyStatusOffline:
-                    break;
-                case ElriLinError.ApiUnavailable:
+                case ElriLinError.SKYPE_NOT_RUNNING:
                     break;
                 default:
                     break;
