@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Forms;
 
+using Melsarex.Common;
 using Melsarex.Licensing;
 
 namespace Melsarex
@@ -47,6 +48,7 @@ namespace Melsarex
         public void Stop()
         {
             ElriLin.Instance.DisconnectAllUserStreams();
+            ClientController.Instance.Finalise();
             if (m_context != null)
             {
                 m_context.ExitThread();
