@@ -82,6 +82,7 @@ namespace Melsarex.Tests
         {
             m_client.StopHooking();
             Raised(h => m_client.OnSessionStop += h, h => m_client.OnSessionStop -= h, () => m_host.Send(DataType.SESSION_STOP));
+            Settle();
             m_client.UnSubscribeEvents();
             m_host.Dispose();
         }
@@ -108,6 +109,15 @@ namespace Melsarex.Tests
         }
 
         /// <summary>
+        /// ClientController takes a session as started or stopped after its event's handlers ran:
+        /// a later packet's event, handled in order on the same queue, tells it has.
+        /// </summary>
+        private void Settle()
+        {
+            Assert.NotNull(Raised(h => m_client.OnSessionTopic += h, h => m_client.OnSessionTopic -= h, () => m_host.Send(DataType.TEXT, "topic:t")));
+        }
+
+        /// <summary>
         /// The host asks the user to join, the user accepts, the host starts the session.
         /// </summary>
         private SkypeUser Join()
@@ -115,6 +125,7 @@ namespace Melsarex.Tests
             var request = Raised(h => m_client.OnUserJoinRequest += h, h => m_client.OnUserJoinRequest -= h, () => m_host.Send(DataType.REQUEST_JOIN));
             m_client.SendJoinAcknowledged(request.SkypeUser);
             Assert.NotNull(Raised(h => m_client.OnSessionStart += h, h => m_client.OnSessionStart -= h, () => m_host.Send(DataType.SESSION_START)));
+            Settle();
             return request.SkypeUser;
         }
 
@@ -177,6 +188,7 @@ namespace Melsarex.Tests
             var host = Join();
             var stop = Raised(h => m_client.OnSessionStop += h, h => m_client.OnSessionStop -= h, () => m_host.Send(DataType.SESSION_STOP));
             Assert.Same(host, stop.SkypeUser);
+            Settle();
             m_client.StartHooking();
             Assert.False(Mouse(WM_MOUSEMOVE, 640, -3));
             Assert.Null(m_host.Expect(DataType.USER_ENTER, 300));
