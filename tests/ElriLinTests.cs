@@ -114,7 +114,7 @@ namespace Melsarex.Tests
             {
                 SkypeEventArgs result = null;
                 var done = new ManualResetEvent(false);
-                SkypeEventHandler h = (s, e) => { result = e; done.Set(); };
+                SkypeEventHandler h = (s, e) => { if (e.SkypeUser.Partnerhandle == carol.Handle) { result = e; done.Set(); } };
                 ElriLin.OnApplicationConnect += h;
                 ElriLin.ConnectUser(carol.Handle);
                 Assert.True(done.WaitOne(5000));

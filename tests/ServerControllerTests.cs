@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Drawing;
 using System.IO;
 using System.Threading;
@@ -29,8 +30,15 @@ namespace Melsarex.Tests
         public void Dispose()
         {
             Controller.StopSession();
-            foreach (var u in Controller.Participants)
+            // their streams go a moment later: later tests must not see them go
+            int gone = 0;
+            SkypeEventHandler h = (s, e) => Interlocked.Increment(ref gone);
+            SkypeWorld.ElriLin.OnStreamDisconnected += h;
+            var removed = Controller.Participants;
+            foreach (var u in removed)
                 Controller.RemoveParticipant(u);
+            SkypeWorld.WaitFor(() => gone >= removed.Count, 2000);
+            SkypeWorld.ElriLin.OnStreamDisconnected -= h;
         }
 
         /// <summary>
