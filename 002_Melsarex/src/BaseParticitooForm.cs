@@ -28,7 +28,7 @@ namespace Melsarex
         protected ImageList imageListStatusIcons;
         protected NotifyIcon notifyIcon;
         private MenuStrip menuStrip1;
-        private ToolStripMenuItem particitooToolStripMenuItem;
+        protected ToolStripMenuItem particitooToolStripMenuItem;
         protected ToolStripMenuItem preferencesToolStripMenuItem;
         private ToolStripMenuItem clientModeToolStripMenuItem;
         private Panel panelMessages;

@@ -14,6 +14,7 @@ namespace Melsarex
     {
         private LicenseManager m_license;
         private ServerForm m_serverForm;
+        private ClientForm m_clientForm;
         private ApplicationContext m_context;
         private bool m_licenseValid = false;
 
@@ -56,12 +57,27 @@ namespace Melsarex
         }
 
         /// <summary>
-        /// The client-mode menu item asks for the participant window. It comes in its own issue;
-        /// until then the host window stays (the switch goes here: m_serverForm.Hide(), then the
-        /// participant window shown).
+        /// The client-mode menu item: the host window gives way to the participant window.
         /// </summary>
         public void ShowClientWindow()
         {
+            m_serverForm.Hide();
+            ClientController.Instance.SubscribeEvents();
+            if (m_clientForm == null)
+            {
+                m_clientForm = new ClientForm(this);
+            }
+            m_clientForm.Show();
+        }
+
+        /// <summary>
+        /// The participant window's way back to the host window.
+        /// </summary>
+        public void ShowServerWindow()
+        {
+            ClientController.Instance.UnSubscribeEvents();
+            m_clientForm.Hide();
+            m_serverForm.Show();
         }
 
         private void m_license_LicenseEvent(object sender, LicenseEventArgs e)
