@@ -177,6 +177,7 @@ namespace Melsarex.Tests
             var host = Join();
             var stop = Raised(h => m_client.OnSessionStop += h, h => m_client.OnSessionStop -= h, () => m_host.Send(DataType.SESSION_STOP));
             Assert.Same(host, stop.SkypeUser);
+            SkypeWorld.WaitFor(() => !host.IsConnected); /* the controller ends the session after raising the event */
             m_client.StartHooking();
             Assert.False(Mouse(WM_MOUSEMOVE, 640, -3));
             Assert.Null(m_host.Expect(DataType.USER_ENTER, 300));

@@ -29,8 +29,17 @@ namespace Melsarex.Tests
         public void Dispose()
         {
             Controller.StopSession();
+            // RemoveParticipant disconnects the streams half a second later: wait, so that no
+            // later test gets the disconnections
+            var pending = new System.Collections.Generic.List<SkypeUser>();
+            SkypeEventHandler gone = (s, e) => { lock (pending) pending.Remove(e.SkypeUser); };
+            SkypeWorld.ElriLin.OnStreamDisconnected += gone;
+            foreach (var u in Controller.Participants)
+                lock (pending) if (u.IsConnected) pending.Add(u);
             foreach (var u in Controller.Participants)
                 Controller.RemoveParticipant(u);
+            SkypeWorld.WaitFor(() => { lock (pending) return pending.Count == 0; });
+            SkypeWorld.ElriLin.OnStreamDisconnected -= gone;
         }
 
         /// <summary>
