@@ -151,31 +151,10 @@ namespace SKYPE4COMLib
         ApplicationStream this[int index] { get; }
     }
 
-    /// <summary>
-    /// The streams at one moment; indexed from 1, as in Skype4COM.
-    /// </summary>
-    public class ApplicationStreamCollection : IApplicationStreamCollection
+    public class ApplicationStreamCollection : Collection<ApplicationStream>, IApplicationStreamCollection
     {
-        private readonly List<ApplicationStream> m_items;
-
-        internal ApplicationStreamCollection(IEnumerable<ApplicationStream> items)
+        internal ApplicationStreamCollection(IEnumerable<ApplicationStream> items) : base(items)
         {
-            m_items = new List<ApplicationStream>(items);
-        }
-
-        public int Count
-        {
-            get { return m_items.Count; }
-        }
-
-        public ApplicationStream this[int index]
-        {
-            get { return m_items[index - 1]; }
-        }
-
-        public IEnumerator GetEnumerator()
-        {
-            return m_items.GetEnumerator();
         }
     }
 }

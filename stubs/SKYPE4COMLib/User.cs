@@ -27,16 +27,23 @@ namespace SKYPE4COMLib
         User this[int index] { get; }
     }
 
-    /// <summary>
-    /// Indexed from 1, as in Skype4COM.
-    /// </summary>
-    public class UserCollection : IUserCollection
+    public class UserCollection : Collection<User>, IUserCollection
     {
-        private readonly List<User> m_items;
-
-        internal UserCollection(IEnumerable<User> items)
+        internal UserCollection(IEnumerable<User> items) : base(items)
         {
-            m_items = new List<User>(items);
+        }
+    }
+
+    /// <summary>
+    /// The items at one moment; indexed from 1, as in Skype4COM.
+    /// </summary>
+    public class Collection<T> : IEnumerable
+    {
+        private readonly List<T> m_items;
+
+        internal Collection(IEnumerable<T> items)
+        {
+            m_items = new List<T>(items);
         }
 
         public int Count
@@ -44,7 +51,7 @@ namespace SKYPE4COMLib
             get { return m_items.Count; }
         }
 
-        public User this[int index]
+        public T this[int index]
         {
             get { return m_items[index - 1]; }
         }
