@@ -66,7 +66,7 @@ namespace Melsarex
             this.labelName.Font = new System.Drawing.Font("Microsoft Sans Serif", 9.75F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             this.labelName.Location = new System.Drawing.Point(124, 4);
             this.labelName.Name = "labelName";
-            this.labelName.Size = new System.Drawing.Size(124, 16);
+            this.labelName.Size = new System.Drawing.Size(124, 20);
             this.labelName.TabIndex = 2;
             // 
             // labelHandle

@@ -423,6 +423,7 @@ namespace Melsarex.Common
     /// </summary>
     private void m_elriLin_OnSessionStop(object sender, SkypeEventArgs e)
     {
+      IsUserAtRemote = false;
       if (OnSessionStop != null)
       {
         OnSessionStop(this, e);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Windows.Forms;
 
 using Melsarex;
@@ -133,9 +134,13 @@ namespace Melsarex.HostWizard
         private void UpdateLists()
         {
             lbContacts.Items.Clear();
-            foreach (SkypeUser u in m_controller.GetAvailableContacts())
+            IList<SkypeUser> contacts = m_controller.GetAvailableContacts();
+            if (contacts != null)
             {
-                lbContacts.Items.Add(u);
+                foreach (SkypeUser u in contacts)
+                {
+                    lbContacts.Items.Add(u);
+                }
             }
             lbParticipants.Items.Clear();
             foreach (SkypeUser u in m_controller.Participants)

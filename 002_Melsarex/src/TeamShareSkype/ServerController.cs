@@ -176,8 +176,6 @@ namespace TeamShareSkype
                 m_elriLin.SendUserRemoveFromSession(user);
             LeaveSession(user);
             user.IsParticipant = false;
-            /* delayed, so that the packet above is sent before the stream goes */
-            m_elriLin.DisconnectStream(user, true);
             Raise(OnUserListChanged, user);
         }
 
@@ -220,17 +218,17 @@ namespace TeamShareSkype
         }
 
         /// <summary>
-        /// Keeps a changed topic and sends it to those in the session; the same topic again does
-        /// nothing.
+        /// Keeps the topic and sends it to those in the session; only a changed topic raises
+        /// OnSessionTopicSet.
         /// </summary>
         public void SetSessionTopic(string topic)
         {
-            if (topic == m_sessionTopic)
-                return;
+            bool changed = topic != m_sessionTopic;
             m_sessionTopic = topic;
             foreach (SkypeUser u in InSession())
                 m_elriLin.SendText(u, TOPIC_LABEL, topic);
-            Raise(OnSessionTopicSet);
+            if (changed)
+                Raise(OnSessionTopicSet);
         }
 
         /// <summary>
@@ -382,6 +380,8 @@ namespace TeamShareSkype
                 m_elriLin.SendUserColorRequest(u);
             if (m_sessionRunning)
                 m_elriLin.SendSessionStart(u);
+            if (!string.IsNullOrEmpty(m_sessionTopic))
+                m_elriLin.SendText(u, TOPIC_LABEL, m_sessionTopic);
             SkypeUser[] list = Participants.ToArray();
             foreach (SkypeUser p in InSession())
                 m_elriLin.SendUserList(p, list);

@@ -99,7 +99,7 @@ namespace Melsarex.UserControls
         protected override void OnFontChanged(EventArgs e)
         {
             base.OnFontChanged(e);
-            labelHint.Height = textBox1.Height;
+            labelHint.Height = labelHint.PreferredHeight;
         }
 
         private void textBox1_TextChanged(object sender, EventArgs e)
