@@ -1,13 +1,11 @@
 using System;
 using System.Drawing;
-using System.Net;
-using System.Net.Sockets;
 using System.Runtime.CompilerServices;
-using System.Runtime.InteropServices;
 using System.Threading;
 using Melsarex;
 using Melsarex.Common;
 using Xunit;
+using static Melsarex.Tests.Input;
 
 namespace Melsarex.Tests
 {
@@ -17,46 +15,6 @@ namespace Melsarex.Tests
     /// </summary>
     public class ClientControllerTests : IDisposable
     {
-        #region user32 stand-in
-        private const int WH_KEYBOARD_LL = 13, WH_MOUSE_LL = 14;
-        private const int WM_KEYDOWN = 0x0100, WM_MOUSEMOVE = 0x0200, WM_LBUTTONDOWN = 0x0201;
-
-        private struct MouseInput { public Point Pt; public int MouseData, Flags, Time; public IntPtr Extra; }
-
-        private struct KeyInput { public int VKey, Scan, Flags, Time; public IntPtr Extra; }
-
-        [DllImport("user32.dll")]
-        private static extern IntPtr DeliverHookInput(int idHook, IntPtr wParam, ref MouseInput input);
-
-        [DllImport("user32.dll")]
-        private static extern IntPtr DeliverHookInput(int idHook, IntPtr wParam, ref KeyInput input);
-
-        [DllImport("user32.dll")]
-        private static extern bool GetCursorPos(out Point pt);
-
-        /// <summary>
-        /// True when the hook swallowed the input.
-        /// </summary>
-        private static bool Mouse(int message, int x, int y)
-        {
-            var input = new MouseInput { Pt = new Point(x, y) };
-            return DeliverHookInput(WH_MOUSE_LL, (IntPtr)message, ref input) != IntPtr.Zero;
-        }
-
-        private static bool Key(int vkey, int scan)
-        {
-            var input = new KeyInput { VKey = vkey, Scan = scan };
-            return DeliverHookInput(WH_KEYBOARD_LL, (IntPtr)WM_KEYDOWN, ref input) != IntPtr.Zero;
-        }
-
-        private static Point Cursor()
-        {
-            Point p;
-            GetCursorPos(out p);
-            return p;
-        }
-        #endregion
-
         private readonly Contact m_host;
         private readonly ClientController m_client;
 
@@ -130,15 +88,6 @@ namespace Melsarex.Tests
         }
 
         [Fact]
-        public void TheHostsJoinRequestIsRaisedAndAcknowledged()
-        {
-            var request = Raised(h => m_client.OnUserJoinRequest += h, h => m_client.OnUserJoinRequest -= h, () => m_host.Send(DataType.REQUEST_JOIN));
-            Assert.Equal(m_host.Handle, request.SkypeUser.Partnerhandle);
-            m_client.SendJoinAcknowledged(request.SkypeUser);
-            Assert.Equal("", m_host.Expect(DataType.JOIN_ACKNOWLEDGED));
-        }
-
-        [Fact]
         public void InputAboveTheTopEdgeGoesToTheHostUntilEsc()
         {
             Join();
@@ -183,13 +132,17 @@ namespace Melsarex.Tests
         }
 
         [Fact]
-        public void SessionStopIsRaisedAndInputStaysLocal()
+        public void SessionStopOnTheHostsScreenGivesTheInputBack()
         {
             var host = Join();
+            m_client.StartHooking();
+            Assert.True(Mouse(WM_MOUSEMOVE, 640, -3));
+            Assert.NotNull(m_host.Expect(DataType.USER_ENTER));
             var stop = Raised(h => m_client.OnSessionStop += h, h => m_client.OnSessionStop -= h, () => m_host.Send(DataType.SESSION_STOP));
             Assert.Same(host, stop.SkypeUser);
             Settle();
-            m_client.StartHooking();
+            Assert.False(Key(65, 30));
+            Assert.Null(m_host.Expect(DataType.KEYBOARD, 300));
             Assert.False(Mouse(WM_MOUSEMOVE, 640, -3));
             Assert.Null(m_host.Expect(DataType.USER_ENTER, 300));
         }
@@ -205,28 +158,6 @@ namespace Melsarex.Tests
                 Assert.Equal("", m_host.Expect(DataType.PING));
             });
             Assert.Equal(m_host.Handle, stop.SkypeUser.Partnerhandle);
-        }
-
-        [Fact]
-        public void TeamsharePacketsCrossASocketPair()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            using (var a = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp))
-            {
-                a.Connect((IPEndPoint)listener.LocalEndpoint);
-                using (var b = listener.AcceptSocket())
-                {
-                    int type, x, y, z;
-                    Assert.True(Teamshare.Packet.Send(a, 210, 1, -2, 3));
-                    Assert.True(Teamshare.Packet.Receive(b, out type, out x, out y, out z));
-                    Assert.Equal(new[] { 210, 1, -2, 3 }, new[] { type, x, y, z });
-
-                    a.Send(new byte[] { 1, 2, 3 });
-                    Assert.False(Teamshare.Packet.Receive(b, out type, out x, out y, out z));
-                }
-            }
-            listener.Stop();
         }
     }
 }

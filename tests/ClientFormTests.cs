@@ -1,7 +1,5 @@
 using System;
-using System.Drawing;
 using System.Runtime.CompilerServices;
-using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
 using Melsarex;
@@ -17,20 +15,12 @@ namespace Melsarex.Tests
     /// </summary>
     public class ClientFormTests : IDisposable
     {
-        private const int WH_MOUSE_LL = 14, WM_MOUSEMOVE = 0x0200;
-
-        private struct MouseInput { public Point Pt; public int MouseData, Flags, Time; public IntPtr Extra; }
-
-        [DllImport("user32.dll")]
-        private static extern IntPtr DeliverHookInput(int idHook, IntPtr wParam, ref MouseInput input);
-
         /// <summary>
         /// A mouse move above the top edge, given to the installed hooks; true when swallowed.
         /// </summary>
         private static bool MoveAboveTheTop()
         {
-            var input = new MouseInput { Pt = new Point(640, -3) };
-            return DeliverHookInput(WH_MOUSE_LL, (IntPtr)WM_MOUSEMOVE, ref input) != IntPtr.Zero;
+            return Input.Mouse(Input.WM_MOUSEMOVE, 640, -3);
         }
 
         private readonly Contact m_host;

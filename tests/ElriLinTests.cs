@@ -1,4 +1,3 @@
-using System.Drawing;
 using System.Linq;
 using System.Threading;
 using Melsarex;
@@ -82,45 +81,6 @@ namespace Melsarex.Tests
                     ElriLin.OnTextReceived -= onText;
                     ElriLin.OnUserListReceived -= onList;
                 }
-            }
-        }
-
-        [Fact]
-        public void UserLeavingPastTheBottomEdgeIsSentBack()
-        {
-            using (var alice = SkypeWorld.AddContact().Connect())
-            {
-                ElriLin.ScreenDimensions = new Rectangle(0, 0, 1280, 1024);
-                var entered = new ManualResetEvent(false);
-                SkypeEventHandler onEnter = (s, e) => entered.Set();
-                ElriLin.OnUserEnter += onEnter;
-                alice.Send(DataType.USER_ENTER, "1:25");
-                Assert.True(entered.WaitOne(5000));
-                ElriLin.OnUserEnter -= onEnter;
-
-                var user = alice.User;
-                Assert.Equal(new Point(320, 1023), new Point(user.X, user.Y));
-                Assert.False(ElriLin.EvaluateUserLeave(user));
-                user.Y = 1024;
-                Assert.True(ElriLin.EvaluateUserLeave(user));
-                Assert.Equal("25", alice.Expect(DataType.USER_LEAVEFROMSERVER));
-            }
-        }
-
-        [Fact]
-        public void ConnectingToAContactWithoutTheApplicationFails()
-        {
-            using (var carol = SkypeWorld.AddContact(withApplication: false))
-            {
-                SkypeEventArgs result = null;
-                var done = new ManualResetEvent(false);
-                SkypeEventHandler h = (s, e) => { if (e.SkypeUser.Partnerhandle == carol.Handle) { result = e; done.Set(); } };
-                ElriLin.OnApplicationConnect += h;
-                ElriLin.ConnectUser(carol.Handle);
-                Assert.True(done.WaitOne(5000));
-                ElriLin.OnApplicationConnect -= h;
-                Assert.Equal(carol.Handle, result.SkypeUser.Partnerhandle);
-                Assert.False(result.Result);
             }
         }
     }

@@ -153,9 +153,7 @@ namespace Melsarex.Tests
         [Fact]
         public void PreferencesAreSaved()
         {
-            string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "MelsaRex", "Particitoo", "Particitoo.xml");
-            byte[] saved = File.Exists(path) ? File.ReadAllBytes(path) : null;
-            try
+            using (new SavedSettings())
             {
                 var properties = new ParticitooProperties { ServerFlags = 4 | TeamShareWrapper.TEAMSHARE_FLAG_CURSOR_COLOR, MinimizeTray = false };
                 using (var form = new PreferencesForm(properties))
@@ -170,11 +168,6 @@ namespace Melsarex.Tests
                 var loaded = ParticitooProperties.Load();
                 Assert.Equal(4 | TeamShareWrapper.TEAMSHARE_FLAG_CURSOR_TEXT, loaded.ServerFlags);
                 Assert.True(loaded.MinimizeTray);
-            }
-            finally
-            {
-                if (saved != null) File.WriteAllBytes(path, saved);
-                else File.Delete(path);
             }
         }
     }

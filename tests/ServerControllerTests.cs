@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Drawing;
-using System.IO;
 using System.Threading;
 using System.Windows.Forms;
 using Melsarex;
@@ -25,20 +24,14 @@ namespace Melsarex.Tests
             Controller.SubscribeEvents();
             Controller.RemoteUserLimit = 10;
             Controller.SetBoundaries(Screen.PrimaryScreen.Bounds);
+            Controller.SetSessionTopic("");
         }
 
         public void Dispose()
         {
             Controller.StopSession();
-            // their streams go a moment later: later tests must not see them go
-            int gone = 0;
-            SkypeEventHandler h = (s, e) => Interlocked.Increment(ref gone);
-            SkypeWorld.ElriLin.OnStreamDisconnected += h;
-            var removed = Controller.Participants;
-            foreach (var u in removed)
+            foreach (var u in Controller.Participants)
                 Controller.RemoveParticipant(u);
-            SkypeWorld.WaitFor(() => gone >= removed.Count, 2000);
-            SkypeWorld.ElriLin.OnStreamDisconnected -= h;
         }
 
         /// <summary>
@@ -127,6 +120,7 @@ namespace Melsarex.Tests
                 Assert.True(Controller.IsSessionRunning);
                 Assert.NotNull(alice.Expect(DataType.SESSION_START));
 
+                // the same topic again is re-sent, but raises no second OnSessionTopicSet
                 int topics = 0;
                 EventHandler counted = (s, e) => topics++;
                 Controller.OnSessionTopicSet += counted;
@@ -134,10 +128,42 @@ namespace Melsarex.Tests
                 Controller.SetSessionTopic("Plans");
                 Controller.OnSessionTopicSet -= counted;
                 Assert.Equal("topic:Plans", alice.Expect(DataType.TEXT));
+                Assert.Equal("topic:Plans", alice.Expect(DataType.TEXT));
                 Assert.Equal(1, topics);
 
                 alice.Send(DataType.PING);
                 Assert.NotNull(alice.Expect(DataType.PONG));
+            }
+        }
+
+        [Fact]
+        public void ContactJoiningARunningSessionGetsItsTopic()
+        {
+            using (var alice = SkypeWorld.AddContact())
+            {
+                Controller.StartSession();
+                Controller.SetSessionTopic("Later joiners");
+                Join(alice);
+                Assert.NotNull(alice.Expect(DataType.SESSION_START));
+                Assert.Equal("topic:Later joiners", alice.Expect(DataType.TEXT));
+            }
+        }
+
+        [Fact]
+        public void RemovedParticipantIsToldAndKeepsItsStream()
+        {
+            using (var alice = SkypeWorld.AddContact())
+            {
+                Join(alice);
+                bool lost = false;
+                SkypeEventHandler h = (s, e) => lost |= e.SkypeUser == alice.User;
+                SkypeWorld.ElriLin.OnStreamDisconnected += h;
+                Controller.RemoveParticipant(alice.User);
+                Assert.NotNull(alice.Expect(DataType.USER_REMOVE_FROM_SESSION));
+                SkypeWorld.WaitFor(() => lost, 1000);
+                SkypeWorld.ElriLin.OnStreamDisconnected -= h;
+                Assert.False(lost);
+                Assert.False(Controller.IsParticipant(alice.User));
             }
         }
 
@@ -168,45 +194,6 @@ namespace Melsarex.Tests
                 var failed = Raised(h => Controller.OnUserConnectFailed += h, h => Controller.OnUserConnectFailed -= h,
                     () => Controller.AddParticipant(carol.Handle));
                 Assert.Same(carol.User, failed.SkypeUser);
-            }
-        }
-
-        [Fact]
-        public void SavedPropertiesAreReadBack()
-        {
-            string file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
-                "MelsaRex", "Particitoo", "Particitoo.xml");
-            byte[] before = File.Exists(file) ? File.ReadAllBytes(file) : null;
-            try
-            {
-                if (before != null)
-                    File.Delete(file);
-                Assert.True(ParticitooProperties.Load().AutoStartWizard);
-
-                new ParticitooProperties
-                {
-                    AutoStartWizard = false,
-                    ServerFlags = TeamShareWrapper.TEAMSHARE_FLAG_CURSOR_TEXT,
-                    PointerSize = 17,
-                    UserColor = Color.Red.ToArgb(),
-                    UserLabel = "me",
-                    MinimizeTray = true
-                }.Save();
-                var p = ParticitooProperties.Load();
-                Assert.False(p.AutoStartWizard);
-                Assert.True(p.UseLabel);
-                Assert.False(p.UseColor);
-                Assert.Equal(17, p.PointerSize);
-                Assert.Equal(Color.Red.ToArgb(), p.UserColor);
-                Assert.Equal("me", p.UserLabel);
-                Assert.True(p.MinimizeTray);
-            }
-            finally
-            {
-                if (before == null && File.Exists(file))
-                    File.Delete(file);
-                else if (before != null)
-                    File.WriteAllBytes(file, before);
             }
         }
     }

@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -17,8 +16,7 @@ namespace Melsarex.Tests
     /// </summary>
     public class WizardTests : IDisposable
     {
-        private static readonly string SettingsFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "MelsaRex", "Particitoo", "Particitoo.xml");
-        private readonly byte[] m_savedSettings = File.Exists(SettingsFile) ? File.ReadAllBytes(SettingsFile) : null;
+        private readonly SavedSettings m_savedSettings = new SavedSettings();
         private readonly ServerController m_controller;
         private readonly Form m_owner = new Form();
 
@@ -31,10 +29,7 @@ namespace Melsarex.Tests
         public void Dispose()
         {
             m_owner.Dispose();
-            if (m_savedSettings != null)
-                File.WriteAllBytes(SettingsFile, m_savedSettings);
-            else if (File.Exists(SettingsFile))
-                File.Delete(SettingsFile);
+            m_savedSettings.Dispose();
         }
 
         private static T Find<T>(Control parent, string name) where T : Control
