@@ -75,7 +75,7 @@ namespace Melsarex.UserControls
         public string HintText
         {
             get { return labelHint.Text; }
-            set { labelHint.Text = value; }
+            set { labelHint.Text = value; labelHint.Height = labelHint.PreferredHeight; }
         }
 
         [Browsable(true), DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
