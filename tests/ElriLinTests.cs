@@ -1,6 +1,8 @@
+using System.IO;
 using System.Linq;
 using System.Threading;
 using Melsarex;
+using SKYPE4COMLib;
 using Xunit;
 
 namespace Melsarex.Tests
@@ -28,8 +30,18 @@ namespace Melsarex.Tests
         [Fact]
         public void PacketsTravelBothWays()
         {
-            using (var alice = SkypeWorld.AddContact().Connect())
+            // Someone not among the contacts opens a stream first and sends on it.
+            string profile = Path.Combine(SkypeWorld.Folder, "stranger.profile");
+            File.WriteAllText(profile, "stranger;Stranger\nhost;Host User;Online\n");
+            using (var stranger = new Contact("stranger", new Skype(profile), true))
+            using (var alice = SkypeWorld.AddContact())
             {
+                stranger.Skype[SkypeWorld.AppName].Connect("host");
+                SkypeWorld.WaitFor(() => stranger.Stream != null);
+                stranger.Send(DataType.TEXT, "topic:z");
+                ElriLin.ConnectUser(alice.Handle);
+                Assert.NotNull(alice.Expect(DataType.CONNECTION_ACKNOWLEDGE));
+
                 ElriLin.SendText(alice.User, "topic", "a:b");
                 Assert.Equal("topic:a:b", alice.Expect(DataType.TEXT));
 
@@ -68,7 +80,7 @@ namespace Melsarex.Tests
                     Assert.Equal("topic", text.InfoText.Label);
                     Assert.Equal("x:y", text.InfoText.Text);
 
-                    alice.Send(DataType.USER_LIST, "offlinebob;InSession,");
+                    alice.Send(DataType.USER_LIST, "nobody;InSession,offlinebob;InSession,");
                     Assert.True(done.WaitOne(5000));
                     Assert.Equal(new[] { alice.Handle, "offlinebob" }, list.UserList.Select(u => u.Partnerhandle));
                     Assert.Equal(SkypeUserStatus.InSession, list.UserList[1]["OnlineStatus"]);

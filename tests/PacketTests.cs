@@ -1,5 +1,9 @@
+using System;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace Melsarex.Tests
@@ -21,7 +25,17 @@ namespace Melsarex.Tests
                     Assert.True(Teamshare.Packet.Receive(b, out type, out x, out y, out z));
                     Assert.Equal(new[] { 210, 1, -2, 3 }, new[] { type, x, y, z });
 
+                    // A message split over two segments is read whole.
+                    byte[] split = new[] { 7, 8, 9, 10 }.SelectMany(BitConverter.GetBytes).ToArray();
+                    a.Send(split, 0, 3, SocketFlags.None);
+                    var rest = Task.Run(() => { Thread.Sleep(200); a.Send(split, 3, 13, SocketFlags.None); });
+                    Assert.True(Teamshare.Packet.Receive(b, out type, out x, out y, out z));
+                    Assert.Equal(new[] { 7, 8, 9, 10 }, new[] { type, x, y, z });
+                    rest.Wait();
+
+                    // The connection closed in the middle of a message.
                     a.Send(new byte[] { 1, 2, 3 });
+                    a.Shutdown(SocketShutdown.Send);
                     Assert.False(Teamshare.Packet.Receive(b, out type, out x, out y, out z));
                 }
             }

@@ -184,7 +184,8 @@ namespace Melsarex
 
                 if (regKey == null) return null;
 
-                return regKey.GetValue("SkypePath").ToString();
+                using (regKey)
+                    return regKey.GetValue("SkypePath") as string;
             }
         }
 
@@ -257,7 +258,10 @@ namespace Melsarex
 
         private void fetchAvatars(BackgroundWorker worker, DoWorkEventArgs e)
         {
-            foreach (var user in m_contacts.Values)
+            List<SkypeUser> users;
+            lock (m_contacts)
+                users = m_contacts.Values.ToList();
+            foreach (var user in users)
             {
                 // get the avatars
                 user.Avatar = GetAvatar(user.Partnerhandle);
@@ -429,7 +433,8 @@ namespace Melsarex
                     {
                         SkypeUser u = new SkypeUser(user);
                         u.LastSeen = timestamp;
-                        m_contacts.Add(user.Handle, u);
+                        lock (m_contacts)
+                            m_contacts.Add(user.Handle, u);
                     }
                     else
                     {
@@ -518,8 +523,8 @@ namespace Melsarex
                 if (TAttachmentStatus.apiAttachSuccess == status)
                 {
                     m_isAttached = true;
-                    m_attachmentStatus = status;
                 }
+                m_attachmentStatus = status;
 
                 if (this.OnSkypeAttached != null)
                 {
@@ -527,8 +532,11 @@ namespace Melsarex
                     e.AttachmentStatus = (TSAttachmentStatus)m_attachmentStatus;
                     OnSkypeAttached(this, e);
                 }
-                m_contactsTimer.Start();
-                CreateApplication();
+                if (TAttachmentStatus.apiAttachSuccess == status)
+                {
+                    m_contactsTimer.Start();
+                    CreateApplication();
+                }
             }
         }
 
@@ -594,6 +602,7 @@ namespace Melsarex
                 catch (Exception)
                 {
                     Logger.Log("Can't create application");
+                    return false;
                 }
 
                 if (OnApplicationCreated != null)
@@ -666,7 +675,8 @@ namespace Melsarex
                 if (users.Count == 1)
                 {
                     var u = GetSkypeUser(users[1].Handle);
-                    u.IsConnecting = true;
+                    if (u != null)
+                        u.IsConnecting = true;
                 }
 
                 /* Update the user status in the user list */
@@ -702,6 +712,7 @@ namespace Melsarex
                     {
                         String partnerHandle = getPartnerHandleFromStreamHandle(pApp.Streams[i].Handle);
                         SkypeUser u = GetSkypeUser(partnerHandle);
+                        if (u == null) continue;
                         if (!u.IsConnected)
                         {
                             Logger.Log("NOT CONNECTED: " + u.FullName);
@@ -1053,7 +1064,7 @@ namespace Melsarex
 
                         if (user == null)
                         {
-                            return;
+                            continue;
                         }
                         user.StreamId = p.StreamId;
                         HandlePacket(user, p);
@@ -1272,6 +1283,8 @@ namespace Melsarex
                     var u = GetSkypeUser(info[0]);
                     if (u == null)
                         u = SearchUser(info[0]);
+                    if (u == null)
+                        continue;
                     var stat = (SkypeUserStatus)Enum.Parse(typeof(SkypeUserStatus), info[1]);
                     u["OnlineStatus"] = stat;
                     u.Avatar = GetAvatar(u.Partnerhandle);
@@ -1617,6 +1630,7 @@ namespace Melsarex
                 {
                     Logger.Log(s.PartnerHandle + ": " + s.Handle + " -> " + getPartnerHandleFromStreamHandle(s.Handle));
                     SkypeUser u = GetSkypeUser(getPartnerHandleFromStreamHandle(s.Handle));
+                    if (u == null) continue;
                     if (u.Stream == null || u.Stream.Handle != s.Handle)
                     {
                         u.Stream = s;

@@ -65,9 +65,15 @@ namespace Melsarex.Teamshare
 			type = codeA = codeB = codeC = 0;
 			try
 			{
-				// This is a single Receive call. A message split across reads returns false, and
-				// the bytes already read are consumed.
-				received = socket.Receive(buffer);
+				// Reads until the 16 bytes are in; a message split across reads is put together,
+				// and a connection closed before its end returns false.
+				int n;
+				do
+				{
+					n = socket.Receive(buffer, received, buffer.Length - received, System.Net.Sockets.SocketFlags.None);
+					received += n;
+				}
+				while (n > 0 && received < buffer.Length);
 			}
 			catch (System.Exception)
 			{
