@@ -1,25 +1,63 @@
 using System;
 using System.Windows.Forms;
 
+using Melsarex.Properties;
+
 namespace Melsarex.UserControls
 {
     /// <summary>
-    /// Carries the screen chosen in the monitor selector. Monitor is set only through the
-    /// constructor.
+    /// One button per screen of Screen.AllScreens; choosing one raises OnMonitorSelected with that
+    /// Screen.
     /// </summary>
-    public class MonitorSelectEventArgs : EventArgs
+    public class MonitorSelect : UserControl
     {
-        public Screen Monitor { get; private set; }
+        private FlowLayoutPanel flpScreens;
 
-        public MonitorSelectEventArgs (Screen s)
+        public event MonitorSelectEvent OnMonitorSelected;
+
+        private void InitializeComponent()
         {
-            Monitor = s;
+            this.flpScreens = new System.Windows.Forms.FlowLayoutPanel();
+            this.SuspendLayout();
+            // 
+            // flpScreens
+            // 
+            this.flpScreens.AutoScroll = true;
+            this.flpScreens.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.flpScreens.Name = "flpScreens";
+            this.flpScreens.TabIndex = 0;
+            // 
+            // MonitorSelect
+            // 
+            this.BackColor = System.Drawing.Color.White;
+            this.Controls.Add(this.flpScreens);
+            this.Name = "MonitorSelect";
+            this.Size = new System.Drawing.Size(378, 180);
+            this.ResumeLayout(false);
+        }
+
+        public MonitorSelect()
+        {
+            InitializeComponent();
+
+            Screen[] screens = Screen.AllScreens;
+            for (int i = 0; i < screens.Length; i++)
+            {
+                Button b = new Button();
+                b.Size = new System.Drawing.Size(110, 90);
+                b.Image = Resources.desktop_normal;
+                b.TextImageRelation = TextImageRelation.ImageAboveText;
+                b.Text = String.Format("Screen {0}{1}\n{2} x {3}", i + 1, screens[i].Primary ? " (main)" : "", screens[i].Bounds.Width, screens[i].Bounds.Height);
+                b.Tag = screens[i];
+                b.Click += new EventHandler(screen_Click);
+                flpScreens.Controls.Add(b);
+            }
+        }
+
+        private void screen_Click(object sender, EventArgs e)
+        {
+            var h = OnMonitorSelected;
+            if (h != null) h(this, new MonitorSelectEventArgs((Screen)((Button)sender).Tag));
         }
     }
-
-    // Delegate for the monitor select event
-    public delegate void MonitorSelectEvent(object sender, MonitorSelectEventArgs e);
-
-    // Delegate for the apply click event
-    public delegate void ButtonClickEvent(object sender, EventArgs e);
 }
