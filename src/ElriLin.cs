@@ -229,8 +229,7 @@ namespace Melsarex
             
             try
             {
-                var result = CreateNonIndexedImage(path);
-                return result;
+                return CreateNonIndexedImage(path);
             }
             catch (Exception)
             {
@@ -272,8 +271,7 @@ namespace Melsarex
 
         private void backgroundWorker1_DoWork(object sender, DoWorkEventArgs e)
         {
-            var worker = sender as System.ComponentModel.BackgroundWorker;
-            fetchAvatars(worker, e);
+            fetchAvatars(sender as BackgroundWorker, e);
         }
 
         public Image GetAvatar(string user)
@@ -284,11 +282,11 @@ namespace Melsarex
             Image result = null;
             if (File.Exists(filepath))
             {
-                DateTime daysago_tenthofjanuary = DateTime.Now.AddDays(-10);
+                DateTime tenDaysAgo = DateTime.Now.AddDays(-10);
 
                 DateTime creationTime = File.GetCreationTime(filepath);
 
-                if (creationTime > daysago_tenthofjanuary)
+                if (creationTime > tenDaysAgo)
                 {
                     result = LoadAvatarBitmap(filepath);
                     if (result != null)
@@ -461,11 +459,11 @@ namespace Melsarex
             #region better way to fetch avatars
             try
             {
-                var teamshareConfigPath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-                teamshareConfigPath = Path.Combine(teamshareConfigPath, "MelsaRex");
-                teamshareConfigPath = Path.Combine(teamshareConfigPath, "Particitoo");
-                teamshareConfigPath = Path.Combine(teamshareConfigPath, "Avatars");
-                DoFetchAvatars(teamshareConfigPath);
+                var avatarPath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+                avatarPath = Path.Combine(avatarPath, "MelsaRex");
+                avatarPath = Path.Combine(avatarPath, "Particitoo");
+                avatarPath = Path.Combine(avatarPath, "Avatars");
+                DoFetchAvatars(avatarPath);
             }
             catch
             {
@@ -500,10 +498,8 @@ namespace Melsarex
             try
             {
                 UpdateContacts();
-                var v = m_contacts.Values.Where(c => (c.User.OnlineStatus != TOnlineStatus.olsOffline))
+                return m_contacts.Values.Where(c => (c.User.OnlineStatus != TOnlineStatus.olsOffline))
                         .ToList();
-
-                return v;
             }
             catch
             {
@@ -837,8 +833,8 @@ namespace Melsarex
                 var n = OnStreamWriteError;
                 if (n != null)
                 {
-                    SkypeEventArgs S = new SkypeEventArgs(user);
-                    n(this, S);
+                    SkypeEventArgs e = new SkypeEventArgs(user);
+                    n(this, e);
                 }
 
                 DisconnectStream(user);
@@ -864,19 +860,15 @@ namespace Melsarex
                             p = m_streamPacketQueue.Dequeue();
                         }
 
-                        var type = p.Type;
-                        var user = p.User;
-                        var command = p.Command;
-
                         try
                         {
-                            if (user == null || user.Stream == null)
+                            if (p.User == null || p.User.Stream == null)
                             {
-                                Logger.Log(string.Format("null == user.Stream for user NULL and packet type {0}", type));
+                                Logger.Log(string.Format("null == user.Stream for user NULL and packet type {0}", p.Type));
                                 continue;
                             }
 
-                            WriteStreamPacket(type, command, user);
+                            WriteStreamPacket(p.Type, p.Command, p.User);
 
                         }
                         catch (Exception e)
@@ -1404,8 +1396,6 @@ namespace Melsarex
 
         private bool TriggerLeave(TeamShareUser user)
         {
-            Rectangle ScreenDimension = m_screenDimensions;
-
             switch (m_warpType)
             {
                 case NETWORK_WARPTYPE.YMIN:
@@ -1415,17 +1405,17 @@ namespace Melsarex
                     break;
 
                 case NETWORK_WARPTYPE.YMAX:
-                    if (user.Y <= ScreenDimension.Y)
+                    if (user.Y <= m_screenDimensions.Y)
                         return true;
                     break;
 
                 case NETWORK_WARPTYPE.XMIN:
-                    if (user.X >= ScreenDimension.Right)
+                    if (user.X >= m_screenDimensions.Right)
                         return true;
                     break;
 
                 case NETWORK_WARPTYPE.XMAX:
-                    if (user.X <= ScreenDimension.X)
+                    if (user.X <= m_screenDimensions.X)
                         return true;
                     break;
                 default:
@@ -1450,14 +1440,13 @@ namespace Melsarex
             int.TryParse(parameters[1], out relative_value);
 
             m_warpType = (NETWORK_WARPTYPE)warp_int;
-            Rectangle ScreenDimension = m_screenDimensions;
             int entryX = 0;
             int entryY = 0;
             switch (m_warpType)
             {
                 case NETWORK_WARPTYPE.YMIN:
-                    entryX = ScreenDimension.X + (ScreenDimension.Width * relative_value) / 100;
-                    entryY = ScreenDimension.Bottom - 1;
+                    entryX = m_screenDimensions.X + (m_screenDimensions.Width * relative_value) / 100;
+                    entryY = m_screenDimensions.Bottom - 1;
                     break;
                 default:
                     break;
@@ -1477,12 +1466,10 @@ namespace Melsarex
 
         private void HandleUserConnect(SkypeUser user, Packet packet)
         {
-            String handle = user.Partnerhandle;
-            var c = m_skype[AppName].Streams.Count;
-            user.StreamId = c;
+            user.StreamId = m_skype[AppName].Streams.Count;
 
             var n = OnUserStreamAdded;
-            if (OnUserStreamAdded != null)
+            if (n != null)
             {
                 SkypeEventArgs e = new SkypeEventArgs(user);
                 n(this, e);
@@ -1548,16 +1535,16 @@ namespace Melsarex
         private void HandleButtonClicks(SkypeUser user, Packet packet)
         {
             /* Make button and status from packet */
-            string[] pos = packet.value.Split(new char[] { ':' });
-            if (pos.Length != 2)
+            string[] param = packet.value.Split(new char[] { ':' });
+            if (param.Length != 2)
                 return;
 
             /* convert to int */
             int button;
-            int.TryParse(pos[0], out button);
+            int.TryParse(param[0], out button);
 
             int status;
-            int.TryParse(pos[1], out status);
+            int.TryParse(param[1], out status);
             Console.WriteLine("HandleButtonCLicks {0}:{1}", button, status);
 
             user.SetButtonStatus(button, (TeamShareUser.ButtonStatus)status);
@@ -1588,9 +1575,7 @@ namespace Melsarex
                 UserCollection users = m_skype.SearchForUsers(handle);
                 if (users.Count > 0)
                 {
-                    User u = users[1];
-                    SkypeUser result = new SkypeUser(u);
-                    return result;
+                    return new SkypeUser(users[1]);
                 }
                 else
                     return null;
@@ -1652,7 +1637,6 @@ namespace Melsarex
         {
             if (TriggerLeave(user) && false == user.DidLeftServer)
             {
-                String handle = user.Partnerhandle;
                 int serverid = user.StreamId;
                 if (serverid != 0)
                 {
