@@ -671,10 +671,10 @@ namespace Melsarex
 
         void skypeUserDetail1_OnUserCall(object sender, UserDetailEventArgs e)
         {
-            ElriLin ds = ElriLin.Instance;
-            if (ds == null) return;
+            ElriLin elriLin = ElriLin.Instance;
+            if (elriLin == null) return;
 
-            ds.Call(e.SkypeUser.Partnerhandle);
+            elriLin.Call(e.SkypeUser.Partnerhandle);
         }
 
         void skypeUserDetail1_OnBuddyAdded(object sender, UserDetailEventArgs e)

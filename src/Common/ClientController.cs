@@ -8,7 +8,6 @@ using System.Drawing;
 
 namespace Melsarex.Common
 {
-  using System;
   public sealed class ClientController
   {
     #region members & properties
@@ -476,9 +475,7 @@ namespace Melsarex.Common
     {
       int exitX;
 
-      Rectangle ak = AppScreenDimensions;
-
-      exitX = ak.X + (m_relativeEntryX * AppScreenDimensions.Width / 100);
+      exitX = AppScreenDimensions.X + (m_relativeEntryX * AppScreenDimensions.Width / 100);
 
       m_referencePoint = new Point(exitX, 10);
       SetRefMousePosition();
@@ -512,11 +509,10 @@ namespace Melsarex.Common
       }
 
       // second notify server
-      int screenID = 1;
       if (m_connectionId >= 0)
       {
-        int yPos = (m_LocalMouseXPos - AppScreenDimensions.X) * 100 / AppScreenDimensions.Width;
-        m_elriLin.SendUserEnter(screenID, yPos, ParticitooServer);
+        int relativeEntry = (m_LocalMouseXPos - AppScreenDimensions.X) * 100 / AppScreenDimensions.Width;
+        m_elriLin.SendUserEnter((int)EkitEnumerations.NETWORK_WARPTYPE.YMIN, relativeEntry, ParticitooServer);
       }
     }
     /// <summary>
@@ -707,7 +703,7 @@ namespace Melsarex.Common
     {
       if (ShouldSendInput)
       {
-        if (e.VKEY == 27)
+        if (e.VKEY == (int)Keys.Escape)
         {
           UserLeftRemote();
         }

@@ -147,7 +147,7 @@ namespace Melsarex.HostWizard
             this.cbLabels.Checked = ( TeamShareWrapper.TEAMSHARE_FLAG_CURSOR_TEXT == (m_properties.ServerFlags & TeamShareWrapper.TEAMSHARE_FLAG_CURSOR_TEXT) );
             // The trackbar only accepts 5 to 20, so stored sizes are clamped first; a stored 30
             // shows as 20 (200 %).
-            this.tbPointerSize.Value = Math.Min(Math.Max(5, m_properties.PointerSize), 20);
+            this.tbPointerSize.Value = Math.Min(Math.Max(this.tbPointerSize.Minimum, m_properties.PointerSize), this.tbPointerSize.Maximum);
             this.SetPointerSizeLabel(this.tbPointerSize.Value);
         }
 

@@ -80,7 +80,7 @@ namespace Melsarex.Teamshare
 				return (false);
 			}
 
-			if (received < 16)
+			if (received < buffer.Length)
 			{
 				return false;
 			}
