@@ -48,7 +48,7 @@ namespace Melsarex
         private Queue<Packet> m_messageque;
         private Queue<StreamPacket> m_streamPacketQueue;
         private static AutoResetEvent m_queueEvent = new AutoResetEvent(false);
-        private static AutoResetEvent autoResetEvent = new AutoResetEvent(false);
+        private static AutoResetEvent m_streamPacketEvent = new AutoResetEvent(false);
 
         private Thread m_queueProcessThread;
         private Thread m_streamPacketThread;
@@ -817,7 +817,7 @@ namespace Melsarex
             }
             // trigger packetthread
 
-            autoResetEvent.Set();
+            m_streamPacketEvent.Set();
         }
 
         public void WriteStreamPacket(DataType type, string s, SkypeUser user)
@@ -848,7 +848,7 @@ namespace Melsarex
         {
             while (true)
             {
-                autoResetEvent.WaitOne();
+                m_streamPacketEvent.WaitOne();
 
                 if(m_streamPacketQueue.Count>0)
                 {
